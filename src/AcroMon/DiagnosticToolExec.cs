@@ -587,7 +587,7 @@ namespace AcroMon
                         {
                             minidumpFlag = "-ma";
                         }
-                        List<Process> acrobat__plist = Utilityfunctions.getProcessByName(processname);
+                        Process[] acrobat__plist = Utilityfunctions.getProcessByName(processname);
                         foreach (Process p in acrobat__plist)
                         {
                             try
