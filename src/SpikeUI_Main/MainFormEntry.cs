@@ -93,6 +93,7 @@ namespace SpikeUI_Main
                 RunBackgroundProcess(args);
             }else
             {
+                utils.Utilityfunctions.parameterizeArgs(string.Join(" ", args));
                 MainCaller mainc = new MainCaller();
                 Application.Run();
             }                   

@@ -28,7 +28,7 @@ namespace upload
         {
             cts = new CancellationTokenSource();
 
-            string url = Constants.UploadUrl;
+            string url = Environment.GetEnvironmentVariable("UPLOAD_URL") ?? Constants.UploadUrl;
 
             try
             {
@@ -99,7 +99,7 @@ namespace upload
         {
             cts = new CancellationTokenSource();
 
-            string url = Constants.UploadUrl;
+            string url = Environment.GetEnvironmentVariable("UPLOAD_URL") ?? Constants.UploadUrl;
 
             try
             {
