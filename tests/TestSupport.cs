@@ -156,12 +156,29 @@ namespace SpikeUI_Main.Tests
     }
 
     /// <summary>
-    /// The window as the program's windowed start makes it, on a UI thread of its own.
+    /// The window as the program's windowed start makes it. All windows share one UI thread: Mono's
+    /// Windows Forms posts async continuations to the first UI thread of the process.
     /// </summary>
     sealed class Window : IDisposable
     {
+        static readonly Control uiThread = StartUiThread();
         public readonly MainCaller Form;
-        readonly Thread uiThread;
+
+        static Control StartUiThread()
+        {
+            Control control = null;
+            var thread = new Thread(() =>
+            {
+                var created = new Control();
+                created.CreateControl();
+                control = created;
+                Application.Run();
+            }) { IsBackground = true };
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            TestSupport.WaitFor(() => control != null);
+            return control;
+        }
 
         public Window(string commandLine)
         {
@@ -170,18 +187,10 @@ namespace SpikeUI_Main.Tests
                 Logging.LoggerInitialize();
                 Utilityfunctions.setTempDir();
             }
+            // The windows share one output folder, where Stop keeps a zip that is already there.
+            File.Delete(Utilityfunctions.tempOutputDirPath + Utilityfunctions.zipFileName);
             Utilityfunctions.parameterizeArgs(commandLine);
-            var created = new ManualResetEventSlim();
-            uiThread = new Thread(() =>
-            {
-                new MainCaller();
-                created.Set();
-                Application.Run();
-            });
-            uiThread.SetApartmentState(ApartmentState.STA);
-            uiThread.Start();
-            created.Wait();
-            Form = MainCaller.mainCaller;
+            Form = (MainCaller)uiThread.Invoke((Func<MainCaller>)(() => new MainCaller()));
         }
 
         public T On<T>(Func<T> read) => (T)Form.Invoke(read);
@@ -206,8 +215,7 @@ namespace SpikeUI_Main.Tests
 
         public void Dispose()
         {
-            Form.Invoke((Action)Form.Close);
-            uiThread.Join(10000);
+            Form.Invoke((Action)Form.Dispose);
         }
     }
 }

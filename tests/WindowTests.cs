@@ -1,0 +1,85 @@
+using Microsoft.Win32;
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using utils;
+using Xunit;
+
+namespace SpikeUI_Main.Tests
+{
+    public class WindowTests
+    {
+        const string AcroLogKey = @"SOFTWARE\Adobe\Adobe Acrobat\DC\AcroLogging";
+        const string PDFMakerKey = @"SOFTWARE\Adobe\Acrobat\PDFMaker\DC\Global\Settings";
+        const string BrokerKey = @"Software\Adobe\Adobe Acrobat\DC\Privileged";
+        static readonly string LocalLow = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile) + "/Appdata/LocalLow/Adobe/Acrobat/DC/";
+
+        static object Value(string key, string name) => Registry.CurrentUser.OpenSubKey(key)?.GetValue(name);
+
+        [Fact]
+        public void StartAndStopCollectToolsLogsAndDumpsAndRestoreTheLogging()
+        {
+            string productExe = TestSupport.RegisterProduct();
+            Directory.CreateDirectory(LocalLow + "Acrobat/AcroLog");
+            File.WriteAllText(LocalLow + "Acrobat/AcroLog/window.txt", "product log");
+            File.WriteAllText(LocalLow + "ReaderMessages", "ipm");
+            File.WriteAllText(Path.GetTempPath() + "PDFMWord.log", "pdfmaker");
+            Registry.CurrentUser.CreateSubKey(AcroLogKey).DeleteValue("uEnableAcroLogging", false);
+            Registry.CurrentUser.CreateSubKey(AcroLogKey).DeleteValue("bSustainAcroLogging", false);
+            Registry.CurrentUser.CreateSubKey(PDFMakerKey).DeleteValue("PDFMLogLevel", false);
+            Registry.CurrentUser.CreateSubKey(BrokerKey).SetValue("tBrokerLogfilePath", "user broker path");
+            using (var window = new Window("procmon procdump"))
+            using (var product = new Process())
+            {
+                File.Copy(TestSupport.ProgramFolder + "procmon.exe", Utilityfunctions.tempSystemDirPath + "procmon.exe", true);
+                window.StartDiagnostics();
+                Assert.Equal(15, Value(AcroLogKey, "uEnableAcroLogging"));
+                Assert.Equal(3, Value(PDFMakerKey, "PDFMLogLevel"));
+                product.StartInfo.FileName = productExe;
+                product.Start();
+                window.On(() => window.Form.txtEmail.Text = "user@example.com");
+                window.On(() => window.Form.txtFeedback.Text = "It hangs");
+                window.StopDiagnostics();
+                product.Kill();
+
+                string zip = Utilityfunctions.tempOutputDirPath + Utilityfunctions.zipFileName;
+                string[] entries = TestSupport.Entries(zip);
+                Assert.Contains("Process Start " + product.Id + " Acrobat.exe", TestSupport.Read(zip, "ProcMonLog.pml"));
+                Assert.Contains(entries, e => e.StartsWith("Acrobat.exe_" + product.Id + "_") && e.EndsWith(".dmp"));
+                Assert.Contains("AcroLog/window.txt", entries);
+                Assert.Contains("PDFMakerLogs/PDFMWord.log", entries);
+                Assert.Contains("IPMLogs/ReaderMessages.lic", entries);
+                Assert.Contains("\"acrobat_version\": \"DC\"", TestSupport.Read(zip, "DetailedInfo.json"));
+                Assert.Contains("Email: user@example.com", TestSupport.Read(zip, Constants.UserInfoLogFile));
+                Assert.Contains(Constants.CreatingZipdone, window.LogText);
+                Assert.True(window.On(() => window.Form.btUpload.Enabled));
+            }
+            Assert.Null(Value(AcroLogKey, "uEnableAcroLogging"));
+            Assert.Null(Value(AcroLogKey, "bSustainAcroLogging"));
+            Assert.Null(Value(PDFMakerKey, "PDFMLogLevel"));
+            Assert.Equal("user broker path", Value(BrokerKey, "tBrokerLogfilePath"));
+            Registry.CurrentUser.OpenSubKey(BrokerKey, true).DeleteValue("tBrokerLogfilePath");
+            Directory.Delete(LocalLow, true);
+            File.Delete(Path.GetTempPath() + "PDFMWord.log");
+        }
+
+        [Fact]
+        public void InvalidEmailDoesNotStopYet()
+        {
+            TestSupport.RegisterProduct();
+            using (var window = new Window(""))
+            {
+                window.StartDiagnostics();
+                window.On(() => window.Form.txtEmail.Text = "not an address");
+                window.Click(window.Form.btStartStop);
+
+                Assert.Contains("Please enter a valid email address", window.LogText);
+                Assert.True(Utilityfunctions.monitoringInProgress);
+                Assert.Equal(Constants.LogStopMonitor, window.On(() => window.Form.btStartStop.Text));
+                window.On(() => window.Form.txtEmail.Text = "");
+                window.StopDiagnostics();
+            }
+        }
+    }
+}
