@@ -2,8 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Threading.Tasks;
 using utils;
 using Xunit;
 
@@ -41,25 +39,14 @@ namespace SpikeUI_Main.Tests
         public void FailedShareOffersTheOutputFolder()
         {
             TestSupport.RegisterProduct();
-            var listener = new HttpListener();
-            string url = "http://127.0.0.1:" + TestSupport.FreePort() + "/";
-            listener.Prefixes.Add(url);
-            listener.Start();
-            Task.Run(() =>
-            {
-                var context = listener.GetContext();
-                context.Request.InputStream.CopyTo(Stream.Null);
-                context.Response.StatusCode = 500;
-                context.Response.Close();
-            });
+            using (TestSupport.StartFailingServer(out string url))
             using (var window = new Window(""))
             {
                 window.StartDiagnostics();
                 window.StopDiagnostics();
-                UploadTo(url + "log");
+                UploadTo(url);
                 window.Click(window.Form.btUpload);
                 window.WaitForLog(Constants.UploadErrorMsgGeneral);
-                listener.Stop();
 
                 Assert.Contains(Constants.UploadErrorMsgGeneral + Constants.SupportEmail, window.LogText);
                 Assert.True(window.On(() => window.Form.lnkOutput.Visible));

@@ -1,7 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Threading.Tasks;
 using utils;
 using Xunit;
 
@@ -18,14 +16,8 @@ namespace SpikeUI_Main.Tests
             Directory.CreateDirectory(acroLog);
             File.WriteAllText(acroLog + "acrolog.txt", "product log");
             File.WriteAllText(acroLog + "skipped.exe", "not an allowed extension");
-            string received = TestSupport.NewFolder(TestSupport.Root);
-            using (var server = TestSupport.StartLogServer(received, out string url))
-            {
-                sandbox.Run("/silent /component=cef /upload /track=11.0 /product=Reader", url);
-                server.Kill();
-            }
+            string zip = sandbox.RunUploading("/silent /component=cef /upload /track=11.0 /product=Reader");
 
-            string zip = Directory.GetFiles(received).Single();
             Assert.Matches("acroWinLog_[0-9a-f-]{36}_cef\\.zip$", zip);
             Assert.Equal(new[] { "AcroLog/acrolog.txt", "DetailedInfo.json" }, TestSupport.Entries(zip).OrderBy(e => e));
             string detailedInfo = TestSupport.Read(zip, "DetailedInfo.json");
@@ -40,21 +32,11 @@ namespace SpikeUI_Main.Tests
         public void FailedUploadKeepsTheZipAndSaysWhy()
         {
             var sandbox = new SilentSandbox();
-            var listener = new HttpListener();
-            string url = "http://127.0.0.1:" + TestSupport.FreePort() + "/";
-            listener.Prefixes.Add(url);
-            listener.Start();
-            var answer = Task.Run(() =>
+            using (TestSupport.StartFailingServer(out string url))
             {
-                var context = listener.GetContext();
-                context.Request.InputStream.CopyTo(Stream.Null);
-                context.Response.StatusCode = 500;
-                context.Response.Close();
-            });
-            sandbox.Run("/silent /component=pnt /upload", url + "log");
-            listener.Stop();
+                sandbox.Run("/silent /component=pnt /upload", url);
+            }
 
-            Assert.True(answer.IsCompleted);
             Assert.Single(sandbox.Files("Output"), f => f.EndsWith("_pnt.zip"));
             Assert.Contains("Failed to upload with status code: InternalServerError", sandbox.Log);
             Assert.Contains("Uploading failed", sandbox.Log);
@@ -87,13 +69,7 @@ namespace SpikeUI_Main.Tests
                 Assert.Contains("Pid:\t" + process.Id, File.ReadAllText(dump));
                 Assert.Contains("Acrobat.exe", File.ReadAllText(dump));
 
-                string received = TestSupport.NewFolder(TestSupport.Root);
-                using (var server = TestSupport.StartLogServer(received, out string url))
-                {
-                    sandbox.Run("/silent /component=hng /upload", url);
-                    server.Kill();
-                }
-                string zip = Directory.GetFiles(received).Single();
+                string zip = sandbox.RunUploading("/silent /component=hng /upload");
                 Assert.EndsWith("_hng.zip", zip);
                 Assert.Contains("Dumps/" + process.Id + ".dmp", TestSupport.Entries(zip));
             }

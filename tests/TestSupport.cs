@@ -8,6 +8,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using utils;
 using Xunit;
@@ -57,7 +58,11 @@ namespace SpikeUI_Main.Tests
 
         public static void UnregisterProduct()
         {
-            Registry.LocalMachine.DeleteSubKeyTree(AppPathsKey, false);
+            // The value, not the key: Mono's registry writes no values into a key that this process deleted.
+            using (var key = Registry.LocalMachine.CreateSubKey(AppPathsKey))
+            {
+                key.DeleteValue("", false);
+            }
         }
 
         public static Process Start(string file, string arguments, string folder = null)
@@ -85,6 +90,26 @@ namespace SpikeUI_Main.Tests
             { UseShellExecute = false, WorkingDirectory = ProgramFolder, RedirectStandardOutput = true });
             Assert.StartsWith("Listening", server.StandardOutput.ReadLine());
             return server;
+        }
+
+        /// <summary>
+        /// A listener that answers the first request with 500 Internal Server Error; returns its upload URL.
+        /// </summary>
+        public static HttpListener StartFailingServer(out string url)
+        {
+            var listener = new HttpListener();
+            string prefix = "http://127.0.0.1:" + FreePort() + "/";
+            listener.Prefixes.Add(prefix);
+            listener.Start();
+            Task.Run(() =>
+            {
+                var context = listener.GetContext();
+                context.Request.InputStream.CopyTo(Stream.Null);
+                context.Response.StatusCode = 500;
+                context.Response.Close();
+            });
+            url = prefix + "log";
+            return listener;
         }
 
         public static void WaitFor(Func<bool> condition, int seconds = 60)
@@ -136,6 +161,20 @@ namespace SpikeUI_Main.Tests
         public string Log => File.ReadAllText(WorkFolder + Constants.DebugOutputLogFile);
 
         public string[] Files(string folder) => Directory.GetFiles(WorkFolder + folder, "*", SearchOption.AllDirectories);
+
+        /// <summary>
+        /// Runs against the log server stand-in; returns the one file that it received.
+        /// </summary>
+        public string RunUploading(string arguments)
+        {
+            string received = TestSupport.NewFolder(TestSupport.Root);
+            using (var server = TestSupport.StartLogServer(received, out string url))
+            {
+                Run(arguments, url);
+                server.Kill();
+            }
+            return Directory.GetFiles(received).Single();
+        }
 
         public void Run(string arguments, string uploadUrl = null)
         {
