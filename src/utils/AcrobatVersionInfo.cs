@@ -1,5 +1,3 @@
-using System.Diagnostics;
-
 namespace utils
 {
     /// <summary>
@@ -27,7 +25,7 @@ namespace utils
 
         public static bool IsAcrobatRunning()
         {
-            return Process.GetProcessesByName(exename).Length > 0;
+            return Utilityfunctions.getProcessByName(exename).Length > 0;
         }
     }
 }

@@ -1,5 +1,4 @@
 using Microsoft.Win32;
-using System;
 
 namespace utils
 {
@@ -13,9 +12,14 @@ namespace utils
             HKEY_CURRENT_USER = RegistryHive.CurrentUser,
         }
 
+        private static RegistryKey Root(WinRegistry hive)
+        {
+            return RegistryKey.OpenBaseKey((RegistryHive)hive, RegistryView.Default);
+        }
+
         public static object ReadRegistryKey(string path, string name, WinRegistry hive)
         {
-            using (var key = RegistryKey.OpenBaseKey((RegistryHive)hive, RegistryView.Default).OpenSubKey(path))
+            using (var key = Root(hive).OpenSubKey(path))
             {
                 return key?.GetValue(name);
             }
@@ -26,7 +30,7 @@ namespace utils
         /// </summary>
         public static bool CreateRegistryKey(WinRegistry hive, string path, string name, string value, RegistryValueKind kind)
         {
-            using (var key = RegistryKey.OpenBaseKey((RegistryHive)hive, RegistryView.Default).CreateSubKey(path))
+            using (var key = Root(hive).CreateSubKey(path))
             {
                 key.SetValue(name, kind == RegistryValueKind.DWord ? (object)int.Parse(value) : value, kind);
                 return true;
@@ -35,7 +39,7 @@ namespace utils
 
         public static void DeleteRegistryKey(WinRegistry hive, string path, string name)
         {
-            using (var key = RegistryKey.OpenBaseKey((RegistryHive)hive, RegistryView.Default).OpenSubKey(path, true))
+            using (var key = Root(hive).OpenSubKey(path, true))
             {
                 key?.DeleteValue(name, false);
             }
