@@ -53,6 +53,7 @@ namespace SpikeUI_Main.Tests
                 Assert.Contains("\"acrobat_version\": \"DC\"", TestSupport.Read(zip, "DetailedInfo.json"));
                 Assert.Contains("Email: user@example.com", TestSupport.Read(zip, Constants.UserInfoLogFile));
                 Assert.Contains(Constants.CreatingZipdone, window.LogText);
+                Assert.Contains(Constants.FinalCommentLoggingComplete, File.ReadAllText(Logging.logFilePath));
                 Assert.True(window.On(() => window.Form.btUpload.Enabled));
             }
             Assert.Null(Value(AcroLogKey, "uEnableAcroLogging"));

@@ -21,7 +21,7 @@ namespace utils
                 string logDir = Path.GetTempPath() + Constants.AcroMonFolder + Path.DirectorySeparatorChar;
                 Directory.CreateDirectory(logDir);
                 logFilePath = logDir + Constants.DebugOutputLogFile;
-                writer = new StreamWriter(new FileStream(logFilePath, FileMode.Append, FileAccess.Write, FileShare.ReadWrite));
+                writer = new StreamWriter(new FileStream(logFilePath, FileMode.Append, FileAccess.Write, FileShare.ReadWrite)) { AutoFlush = true };
             }
         }
 
