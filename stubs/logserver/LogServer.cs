@@ -35,8 +35,16 @@ static class LogServer
             }
             context.Response.StatusCode = saved == null ? 400 : 200;
             byte[] answer = Encoding.UTF8.GetBytes(saved == null ? "no file" : "saved " + Path.GetFileName(saved));
-            context.Response.OutputStream.Write(answer, 0, answer.Length);
-            context.Response.Close();
+            try
+            {
+                context.Response.OutputStream.Write(answer, 0, answer.Length);
+                context.Response.Close();
+            }
+            catch (Exception e) when (e is IOException || e is HttpListenerException)
+            {
+                // The client went away (a cancelled upload); serve the next request.
+                Console.Error.WriteLine("Client gone: " + e.Message);
+            }
             if (saved != null)
             {
                 Console.WriteLine("Saved " + saved + " (" + new FileInfo(saved).Length + " bytes)");
