@@ -62,6 +62,7 @@ namespace SpikeUI_Main.Tests
             {
                 using (var window = new Window("browser"))
                 {
+                    File.Delete(Utilityfunctions.tempDirPath + "regInfo.reg");
                     window.On(() => window.Form.txtUrl.Text = "http://127.0.0.1/sample.pdf");
                     window.StartDiagnostics();
                     window.WaitForLog(Constants.LogReaderLaunched);
