@@ -62,19 +62,20 @@ namespace SpikeUI_Main.Tests
             {
                 using (var window = new Window("browser"))
                 {
-                    File.Delete(Utilityfunctions.tempDirPath + "regInfo.reg");
+                    string registryFile = Utilityfunctions.tempDirPath + "regInfo.reg";
+                    File.Delete(registryFile);
                     window.On(() => window.Form.txtUrl.Text = "http://127.0.0.1/sample.pdf");
                     window.StartDiagnostics();
                     window.WaitForLog(Constants.LogReaderLaunched);
                     var browser = Process.GetProcessesByName(Constants.IExplorer).Single();
                     string dump = Utilityfunctions.tempOutputDirPath + browser.Id + ".dmp";
-                    TestSupport.WaitFor(() => File.Exists(dump) && File.Exists(Utilityfunctions.tempDirPath + "regInfo.reg"));
+                    TestSupport.WaitFor(() => File.Exists(dump) && File.Exists(registryFile));
                     Assert.Contains("http://127.0.0.1/sample.pdf", File.ReadAllText("/proc/" + browser.Id + "/cmdline"));
                     browser.Kill();
                     window.StopDiagnostics();
 
                     Assert.Contains("Pid:\t" + browser.Id, File.ReadAllText(dump));
-                    string registry = File.ReadAllText(Utilityfunctions.tempDirPath + "regInfo.reg");
+                    string registry = File.ReadAllText(registryFile);
                     Assert.Contains(@"[HKEY_CURRENT_USER\Software\Adobe\Adobe Acrobat\DC\AcroLogging]", registry, StringComparison.OrdinalIgnoreCase);
                     Assert.Contains("\"bSustainAcroLogging\"=dword:00000001", registry);
                 }

@@ -9,7 +9,7 @@ namespace SpikeUI_Main.Tests
     public class UtilsTests
     {
         // Mono reads MONO_REGISTRY_PATH at the first registry use, which TestSupport must come before.
-        static UtilsTests() => Directory.CreateDirectory(TestSupport.Root);
+        static UtilsTests() => _ = TestSupport.Root;
 
         [Fact]
         public void RegistryValueIsWrittenReadBackAndDeleted()
