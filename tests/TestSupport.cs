@@ -240,16 +240,32 @@ namespace SpikeUI_Main.Tests
 
         public void WaitForLog(string text, int seconds = 120) => TestSupport.WaitFor(() => LogText.Contains(text), seconds);
 
-        public void StartDiagnostics()
+        /// <summary>
+        /// Clicks Start and gives the answers to the message boxes that it shows, in turn.
+        /// </summary>
+        public void StartDiagnostics(params DialogResult[] answers)
         {
             Click(Form.btStartStop);
+            Answer(answers);
             TestSupport.WaitFor(() => Utilityfunctions.monitoringInProgress && On(() => Form.btStartStop.Text) == Constants.LogStopMonitor);
         }
 
-        public void StopDiagnostics()
+        public void StopDiagnostics(params DialogResult[] answers)
         {
             Click(Form.btStartStop);
+            Answer(answers);
             TestSupport.WaitFor(() => !Utilityfunctions.monitoringInProgress && On(() => Form.btStartStop.Enabled), 180);
+        }
+
+        static void Answer(DialogResult[] answers)
+        {
+            foreach (DialogResult answer in answers)
+            {
+                Form box = null;
+                TestSupport.WaitFor(() => (box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => !(f is MainCaller) && f.Visible)) != null);
+                box.Invoke((Action)(() => box.DialogResult = answer));
+                TestSupport.WaitFor(() => !Application.OpenForms.Cast<Form>().Contains(box));
+            }
         }
 
         public void Dispose()

@@ -3,6 +3,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using utils;
 using Xunit;
 
@@ -63,6 +64,106 @@ namespace SpikeUI_Main.Tests
             Registry.CurrentUser.OpenSubKey(BrokerKey, true).DeleteValue("tBrokerLogfilePath");
             Directory.Delete(LocalLow, true);
             File.Delete(Path.GetTempPath() + "PDFMWord.log");
+        }
+
+        static string Zip => Utilityfunctions.tempOutputDirPath + Utilityfunctions.zipFileName;
+
+        static string CommandLine(Process process)
+        {
+            try
+            {
+                return File.ReadAllText("/proc/" + process.Id + "/cmdline");
+            }
+            catch (IOException)
+            {
+                return ""; // the process has ended
+            }
+        }
+
+        [Fact]
+        public void NetworkCaptureRunsFiddlerCapOnceInstalledAndProcmonStillStops()
+        {
+            TestSupport.RegisterProduct();
+            try
+            {
+                using (var window = new Window("procmon network"))
+                {
+                    string system = Utilityfunctions.tempSystemDirPath;
+                    File.Copy(TestSupport.ProgramFolder + "procmon.exe", system + "procmon.exe", true);
+                    if (Directory.Exists(system + "FiddlerCap"))
+                    {
+                        Directory.Delete(system + "FiddlerCap", true);
+                    }
+                    // A first install that takes longer than FiddlerRun's wait for the installer's child.
+                    File.WriteAllText(system + "FiddlerCapSetup.exe", "#!/bin/sh\nsleep 8\nexec mono " + TestSupport.ProgramFolder + "FiddlerCapSetup.exe \"$@\"\n");
+                    TestSupport.Start("chmod", "+x " + system + "FiddlerCapSetup.exe").WaitForExit();
+                    window.StartDiagnostics(DialogResult.Yes);
+                    Process.GetProcesses().Single(p => CommandLine(p).Contains(system + "FiddlerCap/FiddlerCap.exe")).Kill();
+                    window.StopDiagnostics();
+
+                    Assert.Contains("ProcMonLog.pml", TestSupport.Entries(Zip));
+                }
+            }
+            finally
+            {
+                File.Delete(Utilityfunctions.tempSystemDirPath + "FiddlerCapSetup.exe");
+                Utilityfunctions.fiddler = false;
+            }
+        }
+
+        [Fact]
+        public void DecliningADownloadTurnsOffThatToolOnly()
+        {
+            TestSupport.RegisterProduct();
+            string[] tools = { "FiddlerCapSetup.exe", "procdump.exe" };
+            try
+            {
+                using (var window = new Window("procmon procdump network"))
+                {
+                    File.Copy(TestSupport.ProgramFolder + "procmon.exe", Utilityfunctions.tempSystemDirPath + "procmon.exe", true);
+                    foreach (string tool in tools)
+                    {
+                        File.Delete(Utilityfunctions.tempSystemDirPath + tool);
+                        File.Move(TestSupport.ProgramFolder + tool, TestSupport.ProgramFolder + tool + ".aside");
+                    }
+                    window.StartDiagnostics(DialogResult.No);
+                    window.StopDiagnostics(DialogResult.No);
+
+                    Assert.Contains("ProcMonLog.pml", TestSupport.Entries(Zip));
+                    Assert.True(Utilityfunctions.procmon);
+                    Assert.False(Utilityfunctions.procdumpmini);
+                }
+            }
+            finally
+            {
+                foreach (string tool in tools.Where(t => File.Exists(TestSupport.ProgramFolder + t + ".aside")))
+                {
+                    File.Move(TestSupport.ProgramFolder + tool + ".aside", TestSupport.ProgramFolder + tool);
+                }
+                Utilityfunctions.fiddler = false;
+            }
+        }
+
+        [Fact]
+        public void StopTellsWhenTheZipCannotBeWritten()
+        {
+            TestSupport.RegisterProduct();
+            using (var window = new Window(""))
+            {
+                // A folder in the zip's place, holding one of the zip's name, which Mono's File.Copy would write into.
+                Directory.CreateDirectory(Zip + "/" + Utilityfunctions.zipFileName);
+                try
+                {
+                    window.StartDiagnostics();
+                    window.StopDiagnostics();
+
+                    Assert.Contains(Constants.CreatingZipFailed, window.LogText);
+                }
+                finally
+                {
+                    Directory.Delete(Zip, true);
+                }
+            }
         }
 
         [Fact]

@@ -174,7 +174,7 @@ namespace AcroMon
                                 }
                                 else
                                 {
-                                    Utilityfunctions.procmon = false;
+                                    Utilityfunctions.fiddler = false;
                                     return true;//continue tracing
                                 }
                             }
@@ -263,11 +263,12 @@ namespace AcroMon
                         Utilityfunctions.log_textbox_exposewrap("Launching FiddlerCap...");
                         Utilityfunctions.delExistingFile(Utilityfunctions.tempOutputDirPath + "FiddlerCaplog.pml");
                         string fiddlerbinpath = Utilityfunctions.tempSystemDirPath + "FiddlerCap";
-                        procmonprocess.Arguments = " /S"  + " /D=" + fiddlerbinpath;
-                        procmonprocess.FileName = Utilityfunctions.tempSystemDirPath + "FiddlerCapSetup.exe";
-                        procmonprocess.UseShellExecute = false;
-                        procmonprocess.WindowStyle = ProcessWindowStyle.Hidden;//Silent Mode;
-                        exeProcess = Process.Start(procmonprocess);
+                        ProcessStartInfo procmonprocess2 = new ProcessStartInfo();
+                        procmonprocess2.Arguments = " /S"  + " /D=" + fiddlerbinpath;
+                        procmonprocess2.FileName = Utilityfunctions.tempSystemDirPath + "FiddlerCapSetup.exe";
+                        procmonprocess2.UseShellExecute = false;
+                        procmonprocess2.WindowStyle = ProcessWindowStyle.Hidden;//Silent Mode;
+                        exeProcess = Process.Start(procmonprocess2);
                         for (int i = 0; i < 10; i++)
                         {
                             if (Utilityfunctions.iterateChildren(exeProcess.Id)[0] != 0)
@@ -279,6 +280,7 @@ namespace AcroMon
                             System.Threading.Thread.Sleep(500);
                             }
                         }
+                        exeProcess.WaitForExit(); //FiddlerCap.exe is there once the installer has finished
                         ProcessStartInfo procmonprocess3 = new ProcessStartInfo();
                         Process exeProcess3 = new Process();
                         procmonprocess3.FileName = fiddlerbinpath + Path.DirectorySeparatorChar + "FiddlerCap.exe";
@@ -346,7 +348,7 @@ namespace AcroMon
                     try
                     {
                         string regstring = Utilityfunctions.tempDirPath + "regInfo.reg";
-                        regProcess.Arguments = " export \"" + @" HKCU\Software\Adobe\Adobe Acrobat\" + Utilityfunctions.acroversion + "\"" + "    \"" + regstring + "\"  /y ";
+                        regProcess.Arguments = " export \"" + @"HKCU\Software\Adobe\Adobe Acrobat\" + Utilityfunctions.acroversion + "\"" + "    \"" + regstring + "\"  /y ";
                         regProcess.FileName = "reg.exe";
                         regProcess.UseShellExecute = false;
                         regProcess.WindowStyle = ProcessWindowStyle.Hidden;//Silent Mode;
@@ -365,7 +367,14 @@ namespace AcroMon
             }
             public bool ProcdumpKill()
             {
-                Utilityfunctions.proccessicide(exeProcess.Id);
+                try
+                {
+                    Utilityfunctions.proccessicide(exeProcess.Id);
+                }
+                catch (InvalidOperationException) //the dumps run through procdump.dll, so no process is started here
+                {
+                    Logging.logInfo("No procdump process to kill");
+                }
                 return true;
         }
 
@@ -456,7 +465,10 @@ namespace AcroMon
                 catch (Exception exception)
                 {
                     Logging.logError(exception.ToString());
-                    Thread.CurrentThread.Abort();
+                    if (exception is ArgumentException && Utilityfunctions.GetProcessById((int)acro_pid) == null)
+                    {
+                        throw; //this process has gone: dumpWhile stops when it is the first one, else the next pass goes on
+                    }
                 }
 
 
@@ -557,7 +569,7 @@ namespace AcroMon
                                 }
                                 else
                                 {
-                                    Utilityfunctions.procmon = false;
+                                    Utilityfunctions.procdumpmini = Utilityfunctions.procdumpFull = false;
                                     return true;//continue tracing
                                 }
                             }

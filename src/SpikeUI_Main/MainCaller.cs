@@ -139,11 +139,9 @@ namespace SpikeUI_Main
                     procMon.ProcmonRun();
                 }
             }
-            // FiddlerCap gets its own instance: FiddlerRun rewrites the start info that ProcmonKill reuses.
-            var fiddlerCap = new DiagnosticToolExec.ProcMon();
-            if (fiddlerCap.FiddlerDownload(out bool freshDLFiddler))
+            if (procMon.FiddlerDownload(out bool freshDLFiddler))
             {
-                fiddlerCap.FiddlerRun(freshDLFiddler);
+                procMon.FiddlerRun(freshDLFiddler);
             }
             if (Utilityfunctions.browser)
             {

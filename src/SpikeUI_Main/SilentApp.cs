@@ -329,6 +329,10 @@ namespace SpikeUI_Main
                 if (File.Exists(result))
                 {
                     Utilityfunctions.CopyFile(result, destinationzipfilepath, true);
+                    if (File.Exists(result)) //CopyFile has logged why the archive did not move
+                    {
+                        return string.Empty;
+                    }
                     Utilityfunctions.DeleteDirectory(temp, true);
                     return destinationzipfilepath;
 

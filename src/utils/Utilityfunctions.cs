@@ -316,13 +316,16 @@ namespace utils
                         zipme(tempOutputDirPath, intermediateZip);
                         if (File.Exists(intermediateZip))
                         {
-                            // Moves the intermediate archive to the destination, then removes the
-                            // whole temp folder.
+                            // Moves the intermediate archive to the destination; only once it has
+                            // moved is the whole temp folder removed.
                             CopyFile(intermediateZip, destinationzipfilepath, true);
-                            DeleteDirectory(archivePath, true);
+                            if (!File.Exists(intermediateZip))
+                            {
+                                DeleteDirectory(archivePath, true);
 
 
-                            extractPath = destinationzipfilepath;
+                                extractPath = destinationzipfilepath;
+                            }
 
 
 

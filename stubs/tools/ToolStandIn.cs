@@ -135,7 +135,7 @@ static class ToolStandIn
             Console.Error.WriteLine("ERROR: Invalid syntax.");
             return 1;
         }
-        string keyName = args[1].Trim();
+        string keyName = args[1];
         int slash = keyName.IndexOf('\\');
         string hive = slash < 0 ? keyName : keyName.Substring(0, slash);
         RegistryKey root = hive.ToUpperInvariant() switch
