@@ -24,7 +24,7 @@ namespace SpikeUI_Main.Tests
             Assert.Contains("\"acrobat_product\": \"Acrobat\"", detailedInfo);
             Assert.Contains("\"acrobat_version\": \"DC\"", detailedInfo);
             Assert.Contains("Mismatch in version param in command line. passed: 11.0", sandbox.Log);
-            Assert.Contains("Mismatch in version param in command line. passed: Reader", sandbox.Log);
+            Assert.Contains("Mismatch in product param in command line. passed: Reader expected: Acrobat", sandbox.Log);
             Assert.Equal(new[] { sandbox.WorkFolder + "Output/" + Constants.TaskFolder }, Directory.GetDirectories(sandbox.WorkFolder + "Output"));
         }
 

@@ -613,7 +613,7 @@ namespace AcroMon
                                 procmonprocess.CreateNoWindow = true;
                                 procmonprocess.UseShellExecute = false;
                                 procmonprocess.WindowStyle = ProcessWindowStyle.Normal;
-                                var proc = new System.Diagnostics.Process { StartInfo = procmonprocess };
+                                using var proc = new System.Diagnostics.Process { StartInfo = procmonprocess };
                                 Logging.logInfo("Command" + procmonprocess.FileName + " " + procmonprocess.Arguments);
                                 proc.Start();
                                 string stdout = proc.StandardOutput.ReadToEnd();

@@ -124,8 +124,7 @@ namespace SpikeUI_Main
 
         /// <summary>
         /// A mismatch is only logged and never stops the run. Both checks compare
-        /// case-insensitively, and the product check prints the expected version, not the expected
-        /// product.
+        /// case-insensitively.
         /// </summary>
         public static void CheckAcrobatparmas()
         {
@@ -145,7 +144,7 @@ namespace SpikeUI_Main
                 MainFormEntry.Parameters.TryGetValue(Constants.CommandLineProduct, out outp);
                 if (!outp.Equals(AcrobatVersionInfo.product, StringComparison.InvariantCultureIgnoreCase))
                 {
-                    Logging.logError("Mismatch in version param in command line. passed: " + outp +  " expected: " + AcrobatVersionInfo.version);
+                    Logging.logError("Mismatch in product param in command line. passed: " + outp +  " expected: " + AcrobatVersionInfo.product);
                 }
             }
         }

@@ -129,10 +129,9 @@ namespace upload
                         Logging.logInfo(msg);
                     }
                 });
-                // Blocks on .Result because this path runs synchronously on a Task.Run worker. Any
-                // failure here arrives as an AggregateException and is handled by the general
-                // catch.
-                var response = httpClient.PostAsync(url, progressContent, cts.Token).Result;
+                // Blocks because this path runs synchronously on a Task.Run worker. GetResult throws
+                // the failure itself, so a cancel reaches the cancel handler.
+                var response = httpClient.PostAsync(url, progressContent, cts.Token).GetAwaiter().GetResult();
 
                 if (response.IsSuccessStatusCode)
                 {

@@ -223,7 +223,7 @@ namespace utils
             if (File.Exists(confPath))
             {
                 Console.WriteLine("File Found");
-                XmlReader reader = XmlReader.Create(confPath);
+                using XmlReader reader = XmlReader.Create(confPath);
 
                 // Each matching start element is followed by one Read to reach its text node, so
                 // the element must contain plain text for its value to be used.
@@ -683,8 +683,8 @@ namespace utils
 
             // Values from conf.conf take precedence over the detected versions.
             if (configOverrides()){
-                acroversion = overrideacrobat;
-                rdrversion = overriderdr;
+                acroversion = overrideacrobat ?? acroversion;
+                rdrversion = overriderdr ?? rdrversion;
             }
         }
 
@@ -854,9 +854,10 @@ namespace utils
             var x = 0;
             try
             {
-                var searcher = new ManagementObjectSearcher(
+                using var searcher = new ManagementObjectSearcher(
                     "Select * From Win32_Process Where ParentProcessID=" + pid);
-                foreach (var o in searcher.Get())
+                using var processes = searcher.Get();
+                foreach (var o in processes)
                 {
                     if (x >= child.Length)
                     {
@@ -880,9 +881,10 @@ namespace utils
         /// </summary>
         public static void proccessicide(int pid)
         {
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher
+            using ManagementObjectSearcher searcher = new ManagementObjectSearcher
                 ("Select * From Win32_Process Where ParentProcessID=" + pid);
-            foreach (var o in searcher.Get())
+            using var processes = searcher.Get();
+            foreach (var o in processes)
             {
                 proccessicide(Convert.ToInt32(((ManagementObject)o)["ProcessID"]));
             }
