@@ -148,6 +148,9 @@ namespace SpikeUI_Main
                 Utilityfunctions.log_textbox_exposewrap(Constants.LogLaunchReader);
                 int pid = new DiagnosticToolExec.Acrobat().acroRun(Constants.IExplorerFile);
                 Utilityfunctions.log_textbox_exposewrap(Constants.LogReaderLaunched);
+                // dumpMonitor first checks the process's name, which a process only just started may not carry
+                // yet (Mono returns from Process.Start before the new program runs).
+                Thread.Sleep(500);
                 new Thread(new DiagnosticToolExec.ProcInfo().dumpWhile) { IsBackground = true, Name = Constants.ReaderThread }.Start(pid);
             }
 
