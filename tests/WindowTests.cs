@@ -16,6 +16,8 @@ namespace SpikeUI_Main.Tests
         const string BrokerKey = @"Software\Adobe\Adobe Acrobat\DC\Privileged";
         static readonly string LocalLow = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile) + "/Appdata/LocalLow/Adobe/Acrobat/DC/";
 
+        static string Zip => Utilityfunctions.tempOutputDirPath + Utilityfunctions.zipFileName;
+
         static object Value(string key, string name) => Registry.CurrentUser.OpenSubKey(key)?.GetValue(name);
 
         [Fact]
@@ -44,15 +46,14 @@ namespace SpikeUI_Main.Tests
                 window.StopDiagnostics();
                 product.Kill();
 
-                string zip = Utilityfunctions.tempOutputDirPath + Utilityfunctions.zipFileName;
-                string[] entries = TestSupport.Entries(zip);
-                Assert.Contains("Process Start " + product.Id + " Acrobat.exe", TestSupport.Read(zip, "ProcMonLog.pml"));
+                string[] entries = TestSupport.Entries(Zip);
+                Assert.Contains("Process Start " + product.Id + " Acrobat.exe", TestSupport.Read(Zip, "ProcMonLog.pml"));
                 Assert.Contains(entries, e => e.StartsWith("Acrobat.exe_" + product.Id + "_") && e.EndsWith(".dmp"));
                 Assert.Contains("AcroLog/window.txt", entries);
                 Assert.Contains("PDFMakerLogs/PDFMWord.log", entries);
                 Assert.Contains("IPMLogs/ReaderMessages.lic", entries);
-                Assert.Contains("\"acrobat_version\": \"DC\"", TestSupport.Read(zip, "DetailedInfo.json"));
-                Assert.Contains("Email: user@example.com", TestSupport.Read(zip, Constants.UserInfoLogFile));
+                Assert.Contains("\"acrobat_version\": \"DC\"", TestSupport.Read(Zip, "DetailedInfo.json"));
+                Assert.Contains("Email: user@example.com", TestSupport.Read(Zip, Constants.UserInfoLogFile));
                 Assert.Contains(Constants.CreatingZipdone, window.LogText);
                 Assert.Contains(Constants.FinalCommentLoggingComplete, File.ReadAllText(Logging.logFilePath));
                 Assert.True(window.On(() => window.Form.btUpload.Enabled));
@@ -65,8 +66,6 @@ namespace SpikeUI_Main.Tests
             Directory.Delete(LocalLow, true);
             File.Delete(Path.GetTempPath() + "PDFMWord.log");
         }
-
-        static string Zip => Utilityfunctions.tempOutputDirPath + Utilityfunctions.zipFileName;
 
         static string CommandLine(Process process)
         {
