@@ -277,7 +277,7 @@ namespace AcroMon
                             }
                             else
                             {
-                            System.Threading.Thread.Sleep(500);
+                            Thread.Sleep(500);
                             }
                         }
                         exeProcess.WaitForExit(); //FiddlerCap.exe is there once the installer has finished
@@ -334,7 +334,7 @@ namespace AcroMon
             private Process regExe = new Process();
 
 
-            [DllImport("procdump.dll", EntryPoint = "Procdump", CharSet = System.Runtime.InteropServices.CharSet.Unicode, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+            [DllImport("procdump.dll", EntryPoint = "Procdump", CharSet = CharSet.Unicode, CallingConvention = CallingConvention.Cdecl)]
             [return: MarshalAs(UnmanagedType.I1)]
             public extern static bool Procdump(int pid, string filearg, int debug_mode);
                     
@@ -408,7 +408,7 @@ namespace AcroMon
             {
                 try
                 {
-                    dumpMonitor(acro_pid);
+                    dumpMonitor((int)acro_pid);
                 }
                 catch (Exception exception)
                 {
@@ -420,30 +420,30 @@ namespace AcroMon
                 }
             }
         }
-            public void dumpMonitor(Object acro_pid)
+            public void dumpMonitor(int acro_pid)
             //Given a process ID, dumps it (and exports the registry) if it has not been dumped yet and
             //records it in the dictionary. Then its child processes are listed and each child that has
             //not been dumped yet is passed to dumpMonitor in turn.
             {
                 try
                 {
-                    string statusqueryname = Process.GetProcessById((int)acro_pid).ProcessName;
+                    string statusqueryname = Process.GetProcessById(acro_pid).ProcessName;
                     if ((statusqueryname.ToLower()) != "acrord32" && (statusqueryname.ToLower()) != "acrobat" &&  Utilityfunctions.browser && (statusqueryname.ToLower()) != "iexplore")
                     {
-                        pid_status.Add((int)acro_pid, true);
+                        pid_status.Add(acro_pid, true);
 
                     }
                     bool current_acro_status;
-                    pid_status.TryGetValue((int)acro_pid, out current_acro_status);
+                    pid_status.TryGetValue(acro_pid, out current_acro_status);
                     if (!current_acro_status)
                     {
                         Thread.Sleep(500);
-                        ProcDumpRun((int)acro_pid);
-                        regDump((int)acro_pid);
-                        pid_status.Add((int)acro_pid, true);
+                        ProcDumpRun(acro_pid);
+                        regDump(acro_pid);
+                        pid_status.Add(acro_pid, true);
                     }
 
-                    int[] current_acro_childrenpids = Utilityfunctions.iterateChildren((int)acro_pid);
+                    int[] current_acro_childrenpids = Utilityfunctions.iterateChildren(acro_pid);
                     foreach (int pid in current_acro_childrenpids)
                     {
                         bool current_child_status;
@@ -465,7 +465,7 @@ namespace AcroMon
                 catch (Exception exception)
                 {
                     Logging.logError(exception.ToString());
-                    if (exception is ArgumentException && Utilityfunctions.GetProcessById((int)acro_pid) == null)
+                    if (exception is ArgumentException && Utilityfunctions.GetProcessById(acro_pid) == null)
                     {
                         throw; //this process has gone: dumpWhile stops when it is the first one, else the next pass goes on
                     }
@@ -613,7 +613,7 @@ namespace AcroMon
                                 procmonprocess.CreateNoWindow = true;
                                 procmonprocess.UseShellExecute = false;
                                 procmonprocess.WindowStyle = ProcessWindowStyle.Normal;
-                                using var proc = new System.Diagnostics.Process { StartInfo = procmonprocess };
+                                using var proc = new Process { StartInfo = procmonprocess };
                                 Logging.logInfo("Command" + procmonprocess.FileName + " " + procmonprocess.Arguments);
                                 proc.Start();
                                 string stdout = proc.StandardOutput.ReadToEnd();

@@ -12,9 +12,6 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.Xml;
-using File = System.IO.File;
-using FileMode = System.IO.FileMode;
-using Path = System.IO.Path;
 
 namespace utils
 {
@@ -378,16 +375,16 @@ namespace utils
         /// </summary>
         public static void zipme(string sourceFolder, string zipFile)
         {
-            if (System.IO.File.Exists(zipFile))
+            if (File.Exists(zipFile))
             {
-                System.IO.File.Delete(zipFile);
+                File.Delete(zipFile);
                 Logging.logInfo("deleting existing file");
             }
 
             // Get an array of all files that meet the criteria
             string[] allowedFiles = getAllowedFiles(sourceFolder);
 
-            using (System.IO.Compression.ZipArchive archive = System.IO.Compression.ZipFile.Open(zipFile, System.IO.Compression.ZipArchiveMode.Create))
+            using (ZipArchive archive = ZipFile.Open(zipFile, ZipArchiveMode.Create))
             {
                 foreach (string filePath in allowedFiles)
                 {
@@ -863,7 +860,7 @@ namespace utils
                     {
                         Array.Resize(ref child, x + 1);
                     }
-                    child[x] = Convert.ToInt32(((ManagementObject)o)["ProcessID"]);
+                    child[x] = Convert.ToInt32(o["ProcessID"]);
                     x++;
                 }
             }
@@ -886,7 +883,7 @@ namespace utils
             using var processes = searcher.Get();
             foreach (var o in processes)
             {
-                proccessicide(Convert.ToInt32(((ManagementObject)o)["ProcessID"]));
+                proccessicide(Convert.ToInt32(o["ProcessID"]));
             }
             try
             {
