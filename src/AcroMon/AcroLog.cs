@@ -27,10 +27,10 @@ namespace AcroMon
         {
             try
             {
-                Object regtem = RegistryUtil.ReadRegistryKey(acrologRegistryPath, acrologRegistryName, acrologRegistryType);
-                if (regtem != null)
+                Object regValue = RegistryUtil.ReadRegistryKey(acrologRegistryPath, acrologRegistryName, acrologRegistryType);
+                if (regValue != null)
                 {
-                    return regtem.ToString();
+                    return regValue.ToString();
                 }
                 return null;
             }
@@ -45,10 +45,10 @@ namespace AcroMon
         {
             try
             {
-                Object regtem = RegistryUtil.ReadRegistryKey(acrologRegistryPath, sustainAcrologRegistryName, acrologRegistryType);
-                if (regtem != null)
+                Object regValue = RegistryUtil.ReadRegistryKey(acrologRegistryPath, sustainAcrologRegistryName, acrologRegistryType);
+                if (regValue != null)
                 {
-                    return regtem.ToString();
+                    return regValue.ToString();
                 }
                 return null;
             }

@@ -160,8 +160,8 @@ namespace AcroMon
                             }
                             else
                             {
-                                DialogResult result3 = MessageBox.Show("Do you want to download FiddlerCap and run it?", "Question", MessageBoxButtons.YesNo);
-                                if (result3 == DialogResult.Yes)
+                                DialogResult result = MessageBox.Show("Do you want to download FiddlerCap and run it?", "Question", MessageBoxButtons.YesNo);
+                                if (result == DialogResult.Yes)
                                 {
                                     Utilityfunctions.log_textbox_exposewrap("Downloading FiddlerCap...");
                                     string remoteUri = "https://telerik-fiddler.s3.amazonaws.com/fiddler/";
@@ -252,8 +252,8 @@ namespace AcroMon
                 {
                     if (freshDLFiddler == false)
                     {
-                        DialogResult result4 = MessageBox.Show("FiddlerCap already exists. Do you want to run it?", "Question", MessageBoxButtons.YesNo);
-                        if (result4 != DialogResult.Yes)
+                        DialogResult result = MessageBox.Show("FiddlerCap already exists. Do you want to run it?", "Question", MessageBoxButtons.YesNo);
+                        if (result != DialogResult.Yes)
                         {
                             return false;
                         }
@@ -263,12 +263,12 @@ namespace AcroMon
                         Utilityfunctions.log_textbox_exposewrap("Launching FiddlerCap...");
                         Utilityfunctions.delExistingFile(Utilityfunctions.tempOutputDirPath + "FiddlerCaplog.pml");
                         string fiddlerbinpath = Utilityfunctions.tempSystemDirPath + "FiddlerCap";
-                        ProcessStartInfo procmonprocess2 = new ProcessStartInfo();
-                        procmonprocess2.Arguments = " /S"  + " /D=" + fiddlerbinpath;
-                        procmonprocess2.FileName = Utilityfunctions.tempSystemDirPath + "FiddlerCapSetup.exe";
-                        procmonprocess2.UseShellExecute = false;
-                        procmonprocess2.WindowStyle = ProcessWindowStyle.Hidden;//Silent Mode;
-                        exeProcess = Process.Start(procmonprocess2);
+                        ProcessStartInfo fiddlerSetupProcess = new ProcessStartInfo();
+                        fiddlerSetupProcess.Arguments = " /S"  + " /D=" + fiddlerbinpath;
+                        fiddlerSetupProcess.FileName = Utilityfunctions.tempSystemDirPath + "FiddlerCapSetup.exe";
+                        fiddlerSetupProcess.UseShellExecute = false;
+                        fiddlerSetupProcess.WindowStyle = ProcessWindowStyle.Hidden;//Silent Mode;
+                        exeProcess = Process.Start(fiddlerSetupProcess);
                         for (int i = 0; i < 10; i++)
                         {
                             if (Utilityfunctions.iterateChildren(exeProcess.Id)[0] != 0)
@@ -281,12 +281,11 @@ namespace AcroMon
                             }
                         }
                         exeProcess.WaitForExit(); //FiddlerCap.exe is there once the installer has finished
-                        ProcessStartInfo procmonprocess3 = new ProcessStartInfo();
-                        Process exeProcess3 = new Process();
-                        procmonprocess3.FileName = fiddlerbinpath + Path.DirectorySeparatorChar + "FiddlerCap.exe";
-                        procmonprocess3.UseShellExecute = false;
-                        procmonprocess3.WindowStyle = ProcessWindowStyle.Hidden;//Silent Mode;
-                        exeProcess = Process.Start(procmonprocess3);
+                        ProcessStartInfo fiddlerCapProcess = new ProcessStartInfo();
+                        fiddlerCapProcess.FileName = fiddlerbinpath + Path.DirectorySeparatorChar + "FiddlerCap.exe";
+                        fiddlerCapProcess.UseShellExecute = false;
+                        fiddlerCapProcess.WindowStyle = ProcessWindowStyle.Hidden;//Silent Mode;
+                        exeProcess = Process.Start(fiddlerCapProcess);
                         return true;
                     }
                     catch (Exception exception)
@@ -347,8 +346,8 @@ namespace AcroMon
                 {
                     try
                     {
-                        string regstring = Utilityfunctions.tempDirPath + "regInfo.reg";
-                        regProcess.Arguments = " export \"" + @"HKCU\Software\Adobe\Adobe Acrobat\" + Utilityfunctions.acroversion + "\"" + "    \"" + regstring + "\"  /y ";
+                        string regFile = Utilityfunctions.tempDirPath + "regInfo.reg";
+                        regProcess.Arguments = " export \"" + @"HKCU\Software\Adobe\Adobe Acrobat\" + Utilityfunctions.acroversion + "\"" + "    \"" + regFile + "\"  /y ";
                         regProcess.FileName = "reg.exe";
                         regProcess.UseShellExecute = false;
                         regProcess.WindowStyle = ProcessWindowStyle.Hidden;//Silent Mode;
@@ -369,7 +368,7 @@ namespace AcroMon
             {
                 try
                 {
-                    Utilityfunctions.proccessicide(exeProcess.Id);
+                    Utilityfunctions.killProcessTree(exeProcess.Id);
                 }
                 catch (InvalidOperationException) //the dumps run through procdump.dll, so no process is started here
                 {
@@ -485,7 +484,7 @@ namespace AcroMon
 
             public bool acroKill()
             {
-                Utilityfunctions.proccessicide(exeProcess.Id);
+                Utilityfunctions.killProcessTree(exeProcess.Id);
                 return true;
             }
             public int acroRun(string targetExe)
@@ -535,7 +534,7 @@ namespace AcroMon
             string processname = AcrobatVersionInfo.exename;
             bool needminidump = Utilityfunctions.procdumpmini;//either Entire dump or minidump 
             readonly string logFile = Utilityfunctions.tempSystemDirPath + "ProcMonLog.pml";
-            readonly ProcessStartInfo procmonprocess = new ProcessStartInfo();
+            readonly ProcessStartInfo procdumpprocess = new ProcessStartInfo();
             private Process exeProcess = new Process();
             public bool ProcdumpDownloadifNotPresent()
             {
@@ -556,8 +555,8 @@ namespace AcroMon
                             }
                             else
                             {
-                                DialogResult result3 = MessageBox.Show("Do you want to download process dump(Procdump) and run it?", "Question", MessageBoxButtons.YesNo);
-                                if (result3 == DialogResult.Yes)
+                                DialogResult result = MessageBox.Show("Do you want to download process dump(Procdump) and run it?", "Question", MessageBoxButtons.YesNo);
+                                if (result == DialogResult.Yes)
                                 {
                                     string remoteUri = DiagnosticToolExec.remoteUri;
                                     string remoteFileName = "procdump.exe";
@@ -599,22 +598,22 @@ namespace AcroMon
                         {
                             minidumpFlag = "-ma";
                         }
-                        Process[] acrobat__plist = Utilityfunctions.getProcessByName(processname);
-                        foreach (Process p in acrobat__plist)
+                        Process[] acrobatProcesses = Utilityfunctions.getProcessByName(processname);
+                        foreach (Process p in acrobatProcesses)
                         {
                             try
                             {
                                 string saveFile = Utilityfunctions.tempOutputDirPath;
-                                procmonprocess.Arguments = "-accepteula " + minidumpFlag + " " + p.Id + " " + saveFile;
-                                procmonprocess.FileName = Utilityfunctions.tempSystemDirPath + Path.DirectorySeparatorChar + "procdump.exe";
-                                procmonprocess.WindowStyle = ProcessWindowStyle.Hidden;
-                                procmonprocess.RedirectStandardOutput = true;
-                                procmonprocess.RedirectStandardError = true;
-                                procmonprocess.CreateNoWindow = true;
-                                procmonprocess.UseShellExecute = false;
-                                procmonprocess.WindowStyle = ProcessWindowStyle.Normal;
-                                using var proc = new Process { StartInfo = procmonprocess };
-                                Logging.logInfo("Command" + procmonprocess.FileName + " " + procmonprocess.Arguments);
+                                procdumpprocess.Arguments = "-accepteula " + minidumpFlag + " " + p.Id + " " + saveFile;
+                                procdumpprocess.FileName = Utilityfunctions.tempSystemDirPath + Path.DirectorySeparatorChar + "procdump.exe";
+                                procdumpprocess.WindowStyle = ProcessWindowStyle.Hidden;
+                                procdumpprocess.RedirectStandardOutput = true;
+                                procdumpprocess.RedirectStandardError = true;
+                                procdumpprocess.CreateNoWindow = true;
+                                procdumpprocess.UseShellExecute = false;
+                                procdumpprocess.WindowStyle = ProcessWindowStyle.Normal;
+                                using var proc = new Process { StartInfo = procdumpprocess };
+                                Logging.logInfo("Command" + procdumpprocess.FileName + " " + procdumpprocess.Arguments);
                                 proc.Start();
                                 string stdout = proc.StandardOutput.ReadToEnd();
                                 proc.WaitForExit();

@@ -98,8 +98,8 @@ namespace AcroMon
                     CopyFiles(source);
 
                     //Distiller licensing logging
-                    string source1 = Path.GetTempPath() + logFile_dist;
-                    CopyFiles(source1);
+                    string distSource = Path.GetTempPath() + logFile_dist;
+                    CopyFiles(distSource);
 
                     //Adobe NGL logging 
                     CopyDirectory(Path.GetTempPath() + "NGL", destinationNGLPath, true);

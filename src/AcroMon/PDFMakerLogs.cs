@@ -28,10 +28,10 @@ namespace AcroMon
         {
             try
             {
-                Object regtem = RegistryUtil.ReadRegistryKey(RegistryPath, RegistryNameForlogPath, acrologRegistryType);
-                if (regtem != null)
+                Object regValue = RegistryUtil.ReadRegistryKey(RegistryPath, RegistryNameForlogPath, acrologRegistryType);
+                if (regValue != null)
                 {
-                    return regtem.ToString();
+                    return regValue.ToString();
                 }
                 return DefaultSourceFolder;
             }
@@ -45,10 +45,10 @@ namespace AcroMon
         {
             try
             {
-                Object regtem = RegistryUtil.ReadRegistryKey(RegistryPath, RegistryName, acrologRegistryType);
-                if (regtem != null)
+                Object regValue = RegistryUtil.ReadRegistryKey(RegistryPath, RegistryName, acrologRegistryType);
+                if (regValue != null)
                 {
-                    return regtem.ToString();
+                    return regValue.ToString();
                 }
                 return null;
             }

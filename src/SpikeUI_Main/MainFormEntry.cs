@@ -84,12 +84,12 @@ namespace SpikeUI_Main
             if (utils.Utilityfunctions.isSilentApp)
             {
                 utils.Logging.logInfo("Started Logging. App:Silent...");
-                string tempp= "";
+                string receivedArgs= "";
                 foreach (var arg in args)
                 {
-                    tempp +=(arg);
+                    receivedArgs +=(arg);
                 }
-                utils.Logging.logInfo("Received argument: " + tempp);
+                utils.Logging.logInfo("Received argument: " + receivedArgs);
                 RunBackgroundProcess(args);
             }else
             {

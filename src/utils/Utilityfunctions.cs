@@ -172,10 +172,10 @@ namespace utils
         /// </summary>
         public static string GetMachineHash()
         {
-            var unitrmachineString = getUnitMachineString();
+            var unitMachineString = getUnitMachineString();
             using (var sha512 = System.Security.Cryptography.SHA512.Create())
             {
-                byte[] bytes = sha512.ComputeHash(System.Text.Encoding.UTF8.GetBytes(unitrmachineString));
+                byte[] bytes = sha512.ComputeHash(System.Text.Encoding.UTF8.GetBytes(unitMachineString));
                 StringBuilder builder = new StringBuilder();
 
                 foreach (byte b in bytes)
@@ -876,14 +876,14 @@ namespace utils
         /// Kills descendants depth-first before the parent so children are not left running; a
         /// process that has already exited is only logged.
         /// </summary>
-        public static void proccessicide(int pid)
+        public static void killProcessTree(int pid)
         {
             using ManagementObjectSearcher searcher = new ManagementObjectSearcher
                 ("Select * From Win32_Process Where ParentProcessID=" + pid);
             using var processes = searcher.Get();
             foreach (var o in processes)
             {
-                proccessicide(Convert.ToInt32(o["ProcessID"]));
+                killProcessTree(Convert.ToInt32(o["ProcessID"]));
             }
             try
             {
