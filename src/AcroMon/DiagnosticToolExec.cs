@@ -123,8 +123,7 @@ namespace AcroMon
                             Logging.logInfo("Downloading Procmon");
                             string remoteFileName = "procmon.exe";
                             WebClient client = new WebClient();
-                            string remoteUri = DiagnosticToolExec.remoteUri;
-                            string completeRemoteUri = remoteUri + remoteFileName;
+                            string completeRemoteUri = DiagnosticToolExec.remoteUri + remoteFileName;
                             client.DownloadFile(completeRemoteUri, Utilityfunctions.tempSystemDirPath + Path.DirectorySeparatorChar + remoteFileName);
                             return true;
                         }
@@ -165,10 +164,9 @@ namespace AcroMon
                                 {
                                     Utilityfunctions.log_textbox_exposewrap("Downloading FiddlerCap...");
                                     string remoteUri = "https://telerik-fiddler.s3.amazonaws.com/fiddler/";
-                                    string remoteFileName = fiddlerSetupName;
                                     WebClient client = new WebClient();
-                                    Uri uri = new Uri(remoteUri + remoteFileName);
-                                    client.DownloadFile(uri, Utilityfunctions.tempSystemDirPath + remoteFileName);
+                                    Uri uri = new Uri(remoteUri + fiddlerSetupName);
+                                    client.DownloadFile(uri, Utilityfunctions.tempSystemDirPath + fiddlerSetupName);
                                     freshDLFiddler = true;
                                     return true;
                                 }
@@ -352,8 +350,7 @@ namespace AcroMon
                         regProcess.UseShellExecute = false;
                         regProcess.WindowStyle = ProcessWindowStyle.Hidden;//Silent Mode;
                         regExe = Process.Start(regProcess);
-                        int pid = regExe.Id ;
-                        Console.WriteLine(pid.ToString() + "handle PID");
+                        Console.WriteLine(regExe.Id + "handle PID");
                         return true;
                     }
                     catch(Exception e) {
@@ -379,13 +376,12 @@ namespace AcroMon
 
             public bool ProcDumpRun(int executingPid)
             {
-            int pid = executingPid; //it's fine to mutate it locally, as no one is going to use it after this function apart from the thread.
             Thread ProcDump_thread = new Thread(new ParameterizedThreadStart(ProcDump_Thread))
             {
                 IsBackground = true
             };
-            ProcDump_thread.Start(pid);
-            ProcDump_thread.Name = pid.ToString() +"thread_ProcdumpThread";
+            ProcDump_thread.Start(executingPid);
+            ProcDump_thread.Name = executingPid.ToString() +"thread_ProcdumpThread";
                 return true;
             }
 
@@ -558,10 +554,9 @@ namespace AcroMon
                                 DialogResult result = MessageBox.Show("Do you want to download process dump(Procdump) and run it?", "Question", MessageBoxButtons.YesNo);
                                 if (result == DialogResult.Yes)
                                 {
-                                    string remoteUri = DiagnosticToolExec.remoteUri;
                                     string remoteFileName = "procdump.exe";
                                     WebClient client = new WebClient();
-                                    Uri uri = new Uri(remoteUri + remoteFileName);
+                                    Uri uri = new Uri(DiagnosticToolExec.remoteUri + remoteFileName);
                                     client.DownloadFile(uri, Utilityfunctions.tempSystemDirPath + Path.DirectorySeparatorChar + remoteFileName);
                                     return true; //downloaded Successfully
 

@@ -94,7 +94,7 @@ namespace SpikeUI_Main
             }else
             {
                 utils.Utilityfunctions.parameterizeArgs(string.Join(" ", args));
-                MainCaller mainc = new MainCaller();
+                new MainCaller();
                 Application.Run();
             }                   
 
@@ -109,7 +109,7 @@ namespace SpikeUI_Main
             _timer.Elapsed += OnTimedEvent;
             _timer.Start();
 
-            SilentApp ap = new SilentApp();
+            new SilentApp();
             
         }
 

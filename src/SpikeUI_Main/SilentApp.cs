@@ -163,14 +163,13 @@ namespace SpikeUI_Main
         public static string setZipname()
         {
             string resultname = zipName;
-            string temp = zipName;
             try
             {
                 string patterntocheck = "abc.zip";
                 string patterntoreplace = Utilityfunctions.callingComponent + ".zip";
-                if (temp.EndsWith(patterntocheck))
+                if (zipName.EndsWith(patterntocheck))
                 {
-                    resultname = temp.Substring(0, temp.Length- patterntocheck.Length)+patterntoreplace;
+                    resultname = zipName.Substring(0, zipName.Length- patterntocheck.Length)+patterntoreplace;
                 }
                 Logging.logInfo("Zipname:"+resultname);
                 return resultname;

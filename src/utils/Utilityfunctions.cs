@@ -786,10 +786,7 @@ namespace utils
         public static string getAdobeRegistryKey()
         {
             versionInfo();
-            var acrobatOrReader = acrobatStatus ? "Adobe Acrobat" : "Acrobat";
-            var version = AcrobatVersionInfo.version;
-
-            acrobatRegistryKey = $@"SOFTWARE\Adobe\Acrobat";
+            acrobatRegistryKey = @"SOFTWARE\Adobe\Acrobat";
             return acrobatRegistryKey;
         }
 
