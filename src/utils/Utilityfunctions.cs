@@ -948,7 +948,7 @@ namespace utils
         {
             try
             {
-                if (getFileSize(destinationzipfilepath) > 400)
+                if (getFileSize(destinationzipfilepath) > Constants.MaxUploadFileSizeinMB)
                 {
                     return true;
                 }
@@ -1095,7 +1095,7 @@ namespace utils
                 Logging.logInfo("version:" + AcrobatVersionInfo.version);
                 Logging.logInfo("versionNumber:" + AcrobatVersionInfo.versionNumber);
                 Logging.logInfo("Silent Mode:" + isSilentApp);
-                Logging.logInfo("Runtime(ms):" + 300000);
+                Logging.logInfo("Runtime(ms):" + SpikeUI_Main.MainFormEntry.silentMaxLiveTime);
                 Logging.logInfo("isFeatRunning:" + isFeatRunning);
 
 
